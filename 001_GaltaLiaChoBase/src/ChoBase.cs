@@ -129,6 +129,7 @@ namespace GaltaLia.ChoBase {
         foreach (var key in keys) {
           cnt += Remove(key);
         }
+        scope.Complete();
       }
       return cnt;
     }

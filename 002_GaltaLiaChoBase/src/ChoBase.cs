@@ -120,7 +120,6 @@ namespace GaltaLia.ChoBase
         public static int RemoveByKeys(params string[] keys)
         {
             var ret = 0;
-            // Complete is never called on the scope, so the scope ends without committing it.
             using (var scope = new TransactionScope())
             {
                 foreach (var k in keys)
@@ -129,6 +128,8 @@ namespace GaltaLia.ChoBase
                     // the count.
                     ret += Remove(k);
                 }
+
+                scope.Complete();
             }
 
             return ret;
