@@ -42,10 +42,12 @@ namespace GaltaLia.ChoBase.Tests
 
 #if NETFRAMEWORK
         [Fact]
-        public void SetIAndGetIRoundTrip()
+        public void SetIAndGetIRoundTripAndGetIRejectsText()
         {
             ChoBase.SetI(prefix + ".count", -42, "a");
             Assert.Equal(-42, ChoBase.GetI(prefix + ".count", "a"));
+            ChoBase.SetS(prefix + ".count", "many", "b");
+            Assert.Throws<FormatException>(() => ChoBase.GetI(prefix + ".count", "b"));
         }
 #endif
 
