@@ -69,6 +69,11 @@ namespace GaltaLia.ChoBase.Tests
             Assert.Equal(new[] { "1", "2", "3" }, ChoBase.ScanByKey(prefix, SortDirections.Asc));
             Assert.Equal(new[] { "3", "2", "1" }, ChoBase.ScanByKey(prefix, SortDirections.Desc));
             Assert.Empty(ChoBase.ScanByKey(prefix + ".z", SortDirections.Asc));
+            // Underscore is a plain character in a prefix, and letter case counts.
+            ChoBase.SetS(prefix + ".d_", "4");
+            ChoBase.SetS(prefix + ".dx", "5");
+            ChoBase.SetS(prefix.ToUpperInvariant() + ".d_", "6");
+            Assert.Equal(new[] { "4" }, ChoBase.ScanByKey(prefix + ".d_", SortDirections.Asc));
         }
 
         [Fact]

@@ -30,7 +30,7 @@ namespace GaltaLia.ChoBase.Core {
     /// <summary> 値検索クエリ </summary>
     private const string QueryFindByID = "select KvsValue from ChoBase where KvsKey = :KvsKey";
     /// <summary> 走査クエリ </summary>
-    private const string QueryScanByID = "select KvsValue from ChoBase where KvsKey like :KvsKey order by KvsKey {0}";
+    private const string QueryScanByID = "select KvsValue from ChoBase where instr(KvsKey, :KvsKey) = 1 order by KvsKey {0}";
     /// <summary> 件数取得クエリ </summary>
     private const string QueryCountByKey = "select count(KvsValue) from ChoBase where KvsKey like :KvsKey";
     /// <summary> 削除クエリ </summary>
@@ -86,7 +86,7 @@ namespace GaltaLia.ChoBase.Core {
         // SELECTクエリ
         command.CommandText = string.Format(QueryScanByID, direction.ToString());
         // パラメータを追加
-        AddParameter(command, ColumnKey, key + "%");
+        AddParameter(command, ColumnKey, key);
         // リーダー取得
         var reader = command.ExecuteReader();
         // The match is a plain string prefix: "user" matches "user.1" and "user.2", and also

@@ -24,7 +24,7 @@ namespace GaltaLia.ChoBase.Core
             = "select KvsValue from " + TableName + " where KvsKey = :" + ColumnKey;
 
         private const string QueryScanByID
-            = "select KvsValue from " + TableName + " where KvsKey like :" + ColumnKey + " order by KvsKey {0}";
+            = "select KvsValue from " + TableName + " where instr(KvsKey, :" + ColumnKey + ") = 1 order by KvsKey {0}";
 
         private const string QueryCountByKey
             = "select count(" + ColumnValue + ") from " + TableName + " where KvsKey like :" + ColumnKey;
@@ -89,9 +89,8 @@ namespace GaltaLia.ChoBase.Core
             {
                 var ret = new List<string>();
                 cmd.CommandText = string.Format(QueryScanByID, direction.ToString());
-                // The percent sign makes this a prefix match; underscore or percent characters
-                // inside the key act as wildcards too.
-                AddParameter(cmd, ColumnKey, key + "%");
+                // A plain, case-sensitive prefix match: no character in the key acts as a wildcard.
+                AddParameter(cmd, ColumnKey, key);
 
                 var rdr = cmd.ExecuteReader();
                 while (rdr.Read())
