@@ -18,12 +18,9 @@ namespace GaltaLia.ChoBase.Tests
             public int Y { get; set; }
         }
 
-        // Closes the cached connection, so that the next call opens it afresh. GetS leaves its reader
-        // undisposed, holding a read lock until it is finalized, so finalize it first.
+        // Closes the cached connection, so that the next call opens it afresh.
         private static void DropConnection()
         {
-            GC.Collect();
-            GC.WaitForPendingFinalizers();
             var field = typeof(ChoBase).Assembly.GetType("GaltaLia.ChoBase.Core.KvsAccesser")
                 .GetField("_connection", BindingFlags.NonPublic | BindingFlags.Static);
             (field.GetValue(null) as IDisposable)?.Dispose();

@@ -59,7 +59,7 @@ namespace GaltaLia.ChoBase.Core {
         // パラメータを追加
         AddParameter(command, ColumnKey, key);
         // リーダー取得
-        DbDataReader reader = command.ExecuteReader();
+        using DbDataReader reader = command.ExecuteReader();
         // When no row matches, control falls through to KeyNotFoundException instead of returning
         // null; ContainsKey relies on this.
         if (reader.Read()) {
@@ -88,7 +88,7 @@ namespace GaltaLia.ChoBase.Core {
         // パラメータを追加
         AddParameter(command, ColumnKey, key);
         // リーダー取得
-        var reader = command.ExecuteReader();
+        using var reader = command.ExecuteReader();
         // The match is a plain string prefix: "user" matches "user.1" and "user.2", and also
         // "username".
         while (reader.Read()) {

@@ -63,8 +63,7 @@ namespace GaltaLia.ChoBase.Core
                 cmd.CommandText = QueryFindByID;
                 AddParameter(cmd, ColumnKey, key);
 
-                // The reader is not disposed, so it stays open until the command is disposed.
-                var rdr = cmd.ExecuteReader();
+                using var rdr = cmd.ExecuteReader();
                 if (rdr.Read())
                 {
                     // A matching row always has a value because the column is declared not null.
@@ -92,7 +91,7 @@ namespace GaltaLia.ChoBase.Core
                 // A plain, case-sensitive prefix match: no character in the key acts as a wildcard.
                 AddParameter(cmd, ColumnKey, key);
 
-                var rdr = cmd.ExecuteReader();
+                using var rdr = cmd.ExecuteReader();
                 while (rdr.Read())
                 {
                     ret.Add(((string)rdr[ColumnValue]));
