@@ -22,8 +22,7 @@ namespace GaltaLia.ChoBase {
     /// <returns>値</returns>
     public static string GetS(string keyBase, params object[] args) {
       // A missing key throws KeyNotFoundException rather than returning null.
-      var result = KvsAccesser.SelectByKey(GetKey(keyBase, args));
-      return result;
+      return KvsAccesser.SelectByKey(GetKey(keyBase, args));
     }
     /// <summary>
     /// 文字列を設定します
@@ -47,8 +46,7 @@ namespace GaltaLia.ChoBase {
       var str = GetS(key, args);
       // The stored text is parsed back into an int. Text written by SetI round-trips, but
       // non-numeric text throws.
-      var result = Convert.ToInt32(str);
-      return result;
+      return Convert.ToInt32(str);
     }
     /// <summary>
     /// 整数を設定します
@@ -75,8 +73,7 @@ namespace GaltaLia.ChoBase {
     public static T GetJ<T>(string key, params object[] args) {
       var str = GetS(key, args);
       // T must be compatible with the type that SetJ serialized under this key.
-      var result = JsonConvert.DeserializeObject<T>(str);
-      return result;
+      return JsonConvert.DeserializeObject<T>(str);
     }
 
     /// <summary>
@@ -101,8 +98,7 @@ namespace GaltaLia.ChoBase {
     /// <returns>該当するすべての値</returns>
     public static IList<string> ScanByKey(string key, SortDirections direction) {
       // The key is used as given, with no suffix joined, and matched as a prefix.
-      var result = KvsAccesser.ScanByKey(key, direction);
-      return result;
+      return KvsAccesser.ScanByKey(key, direction);
     }
 
     /// <summary>
@@ -112,8 +108,7 @@ namespace GaltaLia.ChoBase {
     /// <param name="args">接尾辞のパラメータ</param>
     /// <returns>削除した件数</returns>
     public static int Remove(string keyBase, params object[] args) {
-      var result = KvsAccesser.DeleteByKey(GetKey(keyBase, args));
-      return result;
+      return KvsAccesser.DeleteByKey(GetKey(keyBase, args));
     }
 
     /// <summary>

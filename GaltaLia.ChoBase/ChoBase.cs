@@ -38,8 +38,7 @@ namespace GaltaLia.ChoBase
         {
             // The key is used as a raw prefix with no separator appended, so prefix "a.b" also
             // hits "a.bc".
-            var ret = KvsAccesser.ScanByKey(key, direction);
-            return ret;
+            return KvsAccesser.ScanByKey(key, direction);
         }
 
         /// <summary>
@@ -52,8 +51,7 @@ namespace GaltaLia.ChoBase
         {
             // Throws KeyNotFoundException when no row has this exact key; it never returns null
             // for a missing key.
-            var ret = KvsAccesser.SelectByKey(GetKey(keyBase, args));
-            return ret;
+            return KvsAccesser.SelectByKey(GetKey(keyBase, args));
         }
 
         /// <summary>
@@ -82,8 +80,7 @@ namespace GaltaLia.ChoBase
             var str = GetS(key, args);
             // A missing key throws from GetS before deserializing, so no default value is
             // returned.
-            var ret = JsonConvert.DeserializeObject<T>(str);
-            return ret;
+            return JsonConvert.DeserializeObject<T>(str);
         }
 
         /// <summary>
@@ -108,8 +105,7 @@ namespace GaltaLia.ChoBase
         /// <returns>The count of removed rows.</returns>
         public static int Remove(string keyBase, params object[] args)
         {
-            var ret = KvsAccesser.DeleteByKey(GetKey(keyBase, args));
-            return ret;
+            return KvsAccesser.DeleteByKey(GetKey(keyBase, args));
         }
 
         /// <summary>

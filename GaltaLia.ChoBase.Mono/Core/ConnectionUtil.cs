@@ -30,8 +30,7 @@ namespace GaltaLia.ChoBase.Core {
     private static string GetDbPath() {
       // Every connection points at this one file, so all callers share a single store.
       var dir = System.Environment.GetFolderPath(System.Environment.SpecialFolder.Personal);
-      var path = System.IO.Path.Combine(dir, "ChoBase.db");
-      return path;
+      return System.IO.Path.Combine(dir, "ChoBase.db");
     }
 
     /// <summary>
@@ -39,11 +38,10 @@ namespace GaltaLia.ChoBase.Core {
     /// </summary>
     /// <returns>コネクション</returns>
     public static SqliteConnection GetNewConnection() {
-      SqliteConnection connection;
       var path = GetDbPath();
       string connectionStr = "Data Source=" + path;
 
-      connection = new SqliteConnection(connectionStr);
+      SqliteConnection connection = new SqliteConnection(connectionStr);
       // The connection is returned already open. KvsAccesser keeps it for the life of the process
       // and never closes it.
       connection.Open();

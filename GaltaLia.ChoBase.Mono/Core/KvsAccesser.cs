@@ -112,9 +112,8 @@ namespace GaltaLia.ChoBase.Core {
         AddParameter(command, ColumnKey, key);
 
         // クエリ実行
-        var result = command.ExecuteNonQuery();
         // Returns 0 when the key is absent and 1 when it existed, since KvsKey is the primary key.
-        return result;
+        return command.ExecuteNonQuery();
       }
     }
 

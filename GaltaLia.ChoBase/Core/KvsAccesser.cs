@@ -94,7 +94,7 @@ namespace GaltaLia.ChoBase.Core
                 using var rdr = cmd.ExecuteReader();
                 while (rdr.Read())
                 {
-                    ret.Add(((string)rdr[ColumnValue]));
+                    ret.Add((string)rdr[ColumnValue]);
                 }
 
                 return ret;
@@ -113,9 +113,7 @@ namespace GaltaLia.ChoBase.Core
                 cmd.CommandText = QueryDeleteByKey;
                 AddParameter(cmd, ColumnKey, key);
 
-                var ret = cmd.ExecuteNonQuery();
-
-                return ret;
+                return cmd.ExecuteNonQuery();
             }
         }
 
