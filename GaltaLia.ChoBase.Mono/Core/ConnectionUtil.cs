@@ -9,8 +9,6 @@ namespace GaltaLia.ChoBase.Core {
   /// DB接続クラス
   /// </summary>
   internal class ConnectionUtil {
-    public ConnectionUtil() { }
-
     /// <summary>
     /// データベースファイルが存在するかを取得
     /// </summary>
