@@ -85,8 +85,8 @@ namespace GaltaLia.ChoBase {
     /// <param name="val">設定値</param>
     /// <param name="args">接尾辞のパラメータ</param>
     public static void SetJ<T>(string key, T val, params object[] args) {
-      var Json = JsonConvert.SerializeObject(val);
-      SetS(key, Json, args);
+      var json = JsonConvert.SerializeObject(val);
+      SetS(key, json, args);
     }
     #endregion
 

@@ -162,12 +162,12 @@ namespace GaltaLia.ChoBase.Core {
         // checked afterwards, the table would never be created.
         if (_connection == null) {
           // データベースファイルが存在するかを取得
-          var isInitialize = ConnectionUtil.ExistDbFile;
+          var existDbFile = ConnectionUtil.ExistDbFile;
 
           // 新規コネクションを作成
           _connection = ConnectionUtil.GetNewConnection();
 
-          if (isInitialize == false) {
+          if (existDbFile == false) {
             // 初期化（テーブル作成）
             CreateTable();
           }

@@ -80,7 +80,7 @@ namespace GaltaLia.ChoBase.Core
         /// Search records by common-prefix.
         /// </summary>
         /// <param name="key">Common-prefix of primary-key.</param>
-        /// <param name="direction">Scan direction of table as orderd result.</param>
+        /// <param name="direction">Scan direction of table as ordered result.</param>
         /// <returns>Multiple string values.</returns>
         public static IList<string> ScanByKey(string key, SortDirections direction)
         {
@@ -121,7 +121,7 @@ namespace GaltaLia.ChoBase.Core
         /// Merge record using primary-key.
         /// </summary>
         /// <param name="key">Primary-key.</param>
-        /// <param name="val">Stering value.</param>
+        /// <param name="val">String value.</param>
         public static void Merge(string key, string val)
         {
             using (var cmd = Connection.CreateCommand())
